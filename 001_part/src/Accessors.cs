@@ -1,0 +1,672 @@
+using System;
+using System.Reflection;
+
+public partial class Accessors
+{
+	private sealed class BoolValue : StackValue
+	{
+		/// <summary>
+		/// The interpreter sees true as 1 and false as 0, and Normalize widens this to an
+		/// Int32Value.
+		/// </summary>
+		public override int ToInt322()
+		{
+			if (this.flag)
+			{
+				return 1;
+			}
+			return 0;
+		}
+
+		public override Accessor Normalize()
+		{
+			return new Int32Value(this.ToInt322());
+		}
+
+		/// <summary>
+		/// Returns a new wrapper so a later SetValue on one copy does not change the other.
+		/// </summary>
+		public override StackValue Clone()
+		{
+			return new BoolValue(this.flag);
+		}
+
+		public override void SetValue(object value)
+		{
+			this.flag = Convert.ToBoolean(value);
+		}
+
+		public override object GetValue()
+		{
+			return this.flag;
+		}
+
+		public BoolValue(bool value)
+		{
+			this.flag = value;
+		}
+
+		private bool flag;
+	}
+
+	private sealed class CharValue : StackValue
+	{
+		/// <summary>
+		/// Keeps only the low byte of the code unit, so characters above 255 lose their high bits.
+		/// </summary>
+		public override sbyte ToSByte()
+		{
+			return (sbyte)this.character;
+		}
+
+		public override short ToInt16()
+		{
+			return (short)this.character;
+		}
+
+		public override Type GetValueType()
+		{
+			return typeof(char);
+		}
+
+		public override int ToInt322()
+		{
+			return (int)this.character;
+		}
+
+		public override byte ToByte()
+		{
+			return (byte)this.character;
+		}
+
+		public override ushort ToUInt16()
+		{
+			return (ushort)this.character;
+		}
+
+		public override Accessor Normalize()
+		{
+			return new Int32Value(this.ToInt322());
+		}
+
+		public override uint ToUInt32()
+		{
+			return (uint)this.character;
+		}
+
+		public override void SetValue(object value)
+		{
+			this.character = Convert.ToChar(value);
+		}
+
+		public override StackValue Clone()
+		{
+			return new CharValue(this.character);
+		}
+
+		public override object GetValue()
+		{
+			return this.character;
+		}
+
+		public CharValue(char value)
+		{
+			this.character = value;
+		}
+
+		private char character;
+	}
+
+	private sealed class ByteValue : StackValue
+	{
+		/// <summary>
+		/// Convert.ToByte throws OverflowException for values outside 0..255, and a null value
+		/// yields 0.
+		/// </summary>
+		public override void SetValue(object value)
+		{
+			this.byteValue = Convert.ToByte(value);
+		}
+
+		public override Accessor Normalize()
+		{
+			return new Int32Value(this.ToInt322());
+		}
+
+		public override uint ToUInt32()
+		{
+			return (uint)this.byteValue;
+		}
+
+		public override short ToInt16()
+		{
+			return (short)this.byteValue;
+		}
+
+		public override ushort ToUInt16()
+		{
+			return (ushort)this.byteValue;
+		}
+
+		public override object GetValue()
+		{
+			return this.byteValue;
+		}
+
+		/// <summary>
+		/// Values above 127 wrap, e.g. 200 becomes -56.
+		/// </summary>
+		public override sbyte ToSByte()
+		{
+			return (sbyte)this.byteValue;
+		}
+
+		public override byte ToByte()
+		{
+			return this.byteValue;
+		}
+
+		public override int ToInt322()
+		{
+			return (int)this.byteValue;
+		}
+
+		public override StackValue Clone()
+		{
+			return new ByteValue(this.byteValue);
+		}
+
+		public override Type GetValueType()
+		{
+			return typeof(byte);
+		}
+
+		public ByteValue(byte value)
+		{
+			this.byteValue = value;
+		}
+
+		private byte byteValue;
+	}
+
+	private sealed class SByteValue : StackValue
+	{
+		public override Type GetValueType()
+		{
+			return typeof(sbyte);
+		}
+
+		public override byte ToByte()
+		{
+			return (byte)this.sbyteValue;
+		}
+
+		/// <summary>
+		/// Sign extends before reinterpreting, so -1 becomes 4294967295 and -1 as ushort becomes
+		/// 65535.
+		/// </summary>
+		public override uint ToUInt32()
+		{
+			return (uint)this.sbyteValue;
+		}
+
+		public override void SetValue(object value)
+		{
+			this.sbyteValue = Convert.ToSByte(value);
+		}
+
+		public override StackValue Clone()
+		{
+			return new SByteValue(this.sbyteValue);
+		}
+
+		public override int ToInt322()
+		{
+			return (int)this.sbyteValue;
+		}
+
+		public override sbyte ToSByte()
+		{
+			return this.sbyteValue;
+		}
+
+		public override ushort ToUInt16()
+		{
+			return (ushort)this.sbyteValue;
+		}
+
+		public override object GetValue()
+		{
+			return this.sbyteValue;
+		}
+
+		public override Accessor Normalize()
+		{
+			return new Int32Value(this.ToInt322());
+		}
+
+		public override short ToInt16()
+		{
+			return (short)this.sbyteValue;
+		}
+
+		public SByteValue(sbyte value)
+		{
+			this.sbyteValue = value;
+		}
+
+		private sbyte sbyteValue;
+	}
+
+	private sealed partial class UIntValue : StackValue
+	{
+		public override Accessor Normalize()
+		{
+			return new Int32Value(this.ToInt322());
+		}
+
+		public override void SetValue(object value)
+		{
+			this.uintValue = Convert.ToUInt32(value);
+		}
+
+		public override uint ToUInt32()
+		{
+			return this.uintValue;
+		}
+
+		public override sbyte ToSByte()
+		{
+			return (sbyte)this.uintValue;
+		}
+
+		public override byte ToByte()
+		{
+			return (byte)this.uintValue;
+		}
+
+		public override object GetValue()
+		{
+			return this.uintValue;
+		}
+
+		/// <summary>
+		/// Reinterprets the bits, so 4294967295 becomes -1.
+		/// </summary>
+		public override int ToInt322()
+		{
+			return (int)this.uintValue;
+		}
+
+		public override StackValue Clone()
+		{
+			return new UIntValue(this.uintValue);
+		}
+
+		public override short ToInt16()
+		{
+			return (short)this.uintValue;
+		}
+
+		public override ushort ToUInt16()
+		{
+			return (ushort)this.uintValue;
+		}
+
+		private uint uintValue;
+	}
+
+	private sealed partial class ULongValue : StackValue
+	{
+		public override ulong ToUInt64()
+		{
+			return this.ulongValue;
+		}
+
+		public override long ToInt642()
+		{
+			return (long)this.ulongValue;
+		}
+
+		public override byte ToByte()
+		{
+			return (byte)this.ulongValue;
+		}
+
+		public override ushort ToUInt16()
+		{
+			return (ushort)this.ulongValue;
+		}
+
+		public override object GetValue()
+		{
+			return this.ulongValue;
+		}
+
+		public override StackValue Clone()
+		{
+			return new ULongValue(this.ulongValue);
+		}
+
+		public override void SetValue(object value)
+		{
+			this.ulongValue = Convert.ToUInt64(value);
+		}
+
+		public override Type GetValueType()
+		{
+			return typeof(ulong);
+		}
+
+		public override uint ToUInt32()
+		{
+			return (uint)this.ulongValue;
+		}
+
+		public override sbyte ToSByte()
+		{
+			return (sbyte)this.ulongValue;
+		}
+
+		public override short ToInt16()
+		{
+			return (short)this.ulongValue;
+		}
+
+		public override int ToInt322()
+		{
+			return (int)this.ulongValue;
+		}
+
+		/// <summary>
+		/// Values above long.MaxValue become negative, e.g. ulong.MaxValue becomes -1.
+		/// </summary>
+		public override Accessor Normalize()
+		{
+			return new LongValue(this.ToInt642());
+		}
+
+		private ulong ulongValue;
+	}
+
+	private sealed class NullConstant : Accessor
+	{
+		/// <summary>
+		/// True exactly when a non-null object is held.
+		/// </summary>
+		public override bool ToBoolean()
+		{
+			return this.objectValue != null;
+		}
+
+		public override TypeCode GetTypeCode()
+		{
+			return TypeCode.Object;
+		}
+
+		/// <summary>
+		/// Compares by reference, so two separately boxed equal numbers give 8 or 1, not 64. Both
+		/// sides null gives 64. Only a null right side with a non-null left gives 1.
+		/// </summary>
+		public static StackValue CompareValues(StackValue left, StackValue right)
+		{
+			object leftValue = left.GetValue();
+			object rightValue = right.GetValue();
+			int result;
+			if (leftValue == rightValue)
+			{
+				result = 64;
+			}
+			else if (rightValue != null)
+			{
+				result = 8;
+			}
+			else
+			{
+				result = 1;
+			}
+			return new Int32Value(result);
+		}
+
+		/// <summary>
+		/// The copy shares the same object reference rather than duplicating the object.
+		/// </summary>
+		public override StackValue Clone()
+		{
+			return new NullConstant(this.objectValue);
+		}
+
+		public override void SetValue(object value)
+		{
+			this.objectValue = value;
+		}
+
+		public override object GetValue()
+		{
+			return this.objectValue;
+		}
+
+		public NullConstant(object value)
+		{
+			this.objectValue = value;
+		}
+
+		private object objectValue;
+	}
+
+	private sealed partial class CallFactory : Accessor
+	{
+		public override double ToDouble()
+		{
+			return this.inner.ToDouble();
+		}
+
+		public override UIntPtr ToUIntPtr()
+		{
+			return this.inner.ToUIntPtr();
+		}
+
+		public override long ToInt642()
+		{
+			return this.inner.ToInt642();
+		}
+
+		/// <summary>
+		/// A null value becomes a zero address. The wrapper width matches the process, Int32Value
+		/// in 32-bit and LongValue in 64-bit.
+		/// </summary>
+		private unsafe static StackValue FromObject(object value)
+		{
+			IntPtr pointer = value != null ? new IntPtr(Pointer.Unbox(value)) : IntPtr.Zero;
+			if (IntPtr.Size == 4)
+			{
+				return new Int32Value(pointer.ToInt32());
+			}
+			return new LongValue(pointer.ToInt64());
+		}
+
+		public override ushort ToUInt16()
+		{
+			return this.inner.ToUInt16();
+		}
+
+		public override object ConvertTo(Type type, bool flag)
+		{
+			return this.inner.ConvertTo(type, flag);
+		}
+
+		public override byte ToByte()
+		{
+			return this.inner.ToByte();
+		}
+
+		public override IntPtr ToNativeInt()
+		{
+			return this.inner.ToNativeInt();
+		}
+
+		public override Type GetValueType()
+		{
+			return this.valueType;
+		}
+
+		public override ulong ToUInt64()
+		{
+			return this.inner.ToUInt64();
+		}
+
+		/// <summary>
+		/// Subtracts right from left and returns the result as a pointer of the pointer operand's
+		/// type. The width follows IntPtr.Size, not the type of the other operand.
+		/// </summary>
+		public unsafe static StackValue Difference(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
+		{
+			// At least one operand must be a CallFactory, otherwise the cast of right throws
+			// InvalidCastException.
+			CallFactory pointerValue = left is CallFactory ? (CallFactory)left : (CallFactory)right;
+			IntPtr result;
+			if (pointerValue.GetTypeCode() == TypeCode.UInt32)
+			{
+				int difference;
+				if (isUnsigned)
+				{
+					uint leftValue = left.ToUInt32();
+					uint rightValue = right.ToUInt32();
+					// With checkOverflow, an unsigned 2 - 5 throws OverflowException. Unchecked,
+					// it wraps to 4294967293, which the cast to int turns into -3.
+					difference = checkOverflow ? (int)checked(leftValue - rightValue) : (int)(leftValue - rightValue);
+				}
+				else
+				{
+					int leftValue = left.ToInt322();
+					int rightValue = right.ToInt322();
+					difference = checkOverflow ? checked(leftValue - rightValue) : leftValue - rightValue;
+				}
+				result = new IntPtr(difference);
+			}
+			else
+			{
+				long difference;
+				if (isUnsigned)
+				{
+					ulong leftValue = left.ToUInt64();
+					ulong rightValue = right.ToUInt64();
+					// The checked ulong subtraction throws whenever right exceeds left, even when
+					// the signed difference would fit.
+					difference = (long)(checkOverflow ? checked(leftValue - rightValue) : leftValue - rightValue);
+				}
+				else
+				{
+					long leftValue = left.ToInt642();
+					long rightValue = right.ToInt642();
+					difference = checkOverflow ? checked(leftValue - rightValue) : leftValue - rightValue;
+				}
+				result = new IntPtr(difference);
+			}
+			// Reboxes the difference with the original pointer type so the result keeps that type
+			// for later arithmetic.
+			object boxedPointer = Pointer.Box(result.ToPointer(), pointerValue.GetValueType());
+			return new CallFactory(boxedPointer, pointerValue.GetValueType());
+		}
+
+		/// <summary>
+		/// Tests the boxed object, not the address, so a boxed zero pointer still counts as true.
+		/// </summary>
+		public override bool ToBoolean()
+		{
+			return this.boxed != null;
+		}
+
+		public override int ToInt322()
+		{
+			return this.inner.ToInt322();
+		}
+
+		/// <summary>
+		/// Reports the pointer width as an unsigned code. Difference and CompareOrder rely on this
+		/// to pick the 32- or 64-bit path.
+		/// </summary>
+		public override TypeCode GetTypeCode()
+		{
+			if (IntPtr.Size != 4)
+			{
+				return TypeCode.UInt64;
+			}
+			return TypeCode.UInt32;
+		}
+
+		/// <summary>
+		/// Returns 64 for equal, 8 for left below right, 1 for left above right. These are the same
+		/// codes CompareValues uses.
+		/// </summary>
+		public static StackValue CompareOrder(StackValue left, StackValue right, bool isUnsigned)
+		{
+			CallFactory pointerValue = left is CallFactory ? (CallFactory)left : (CallFactory)right;
+			int result;
+			if (pointerValue.GetTypeCode() == TypeCode.UInt32)
+			{
+				// The unsigned flag changes the order for high values. For example, 0xFFFFFFFF is
+				// above 1 unsigned, but as a signed int it is -1, below 1.
+				if (isUnsigned)
+				{
+					uint leftValue = left.ToUInt32();
+					uint rightValue = right.ToUInt32();
+					result = leftValue == rightValue ? 64 : (leftValue <= rightValue ? 8 : 1);
+				}
+				else
+				{
+					int leftValue = left.ToInt322();
+					int rightValue = right.ToInt322();
+					result = leftValue == rightValue ? 64 : (leftValue <= rightValue ? 8 : 1);
+				}
+			}
+			else if (isUnsigned)
+			{
+				ulong leftValue = left.ToUInt64();
+				ulong rightValue = right.ToUInt64();
+				result = leftValue == rightValue ? 64 : (leftValue <= rightValue ? 8 : 1);
+			}
+			else
+			{
+				long leftValue = left.ToInt642();
+				long rightValue = right.ToInt642();
+				result = leftValue == rightValue ? 64 : (leftValue <= rightValue ? 8 : 1);
+			}
+			return new Int32Value(result);
+		}
+
+		public override sbyte ToSByte()
+		{
+			return this.inner.ToSByte();
+		}
+
+		public override StackValue Clone()
+		{
+			return new CallFactory(this.boxed, this.valueType);
+		}
+
+		public override float ToSingle()
+		{
+			return this.inner.ToSingle();
+		}
+
+		public override object GetValue()
+		{
+			return this.boxed;
+		}
+
+		public override void SetValue(object value)
+		{
+			// The boxed value and inner must be set together. Every numeric conversion reads
+			// inner, while GetValue and ToBoolean read boxed.
+			this.boxed = value;
+			this.inner = FromObject(value);
+		}
+
+		private Type valueType;
+
+		private StackValue inner;
+
+		private object boxed;
+	}
+}
