@@ -5,6 +5,8 @@ using System.Runtime.InteropServices;
 
 public partial class Accessors {
 	private sealed partial class IntPtrAccessor : Accessors.Accessor {
+		private Accessors.StackValue inner;
+		private IntPtr pointer;
 		public override int ToInt322() {
 			return this.inner.ToInt322();
 		}
@@ -44,6 +46,22 @@ public partial class Accessors {
 		public IntPtrAccessor(IntPtr value) {
 			this.pointer = value;
 			this.inner = Accessors.IntPtrAccessor.FromIntPtr(this.pointer);
+		}
+		public override object GetValue() {
+			object result = this.pointer;
+			return result;
+		}
+		public override long ToInt642() {
+			return this.inner.ToInt642();
+		}
+		public override ulong ToUInt64() {
+			return this.inner.ToUInt64();
+		}
+		private static Accessors.StackValue FromIntPtr(IntPtr value) {
+			if (IntPtr.Size == 4) {
+				return new Accessors.Int32Value(value.ToInt32());
+			}
+			return new Accessors.LongValue(value.ToInt64());
 		}
 	}
 	private sealed partial class UIntPtrAccessor : Accessors.Accessor {
@@ -120,6 +138,10 @@ public partial class Accessors {
 		}
 		public override unsafe void* ToPointer2() {
 			return this.pointer.ToPointer();
+		}
+		public UIntPtrAccessor(UIntPtr value) {
+			this.pointer = value;
+			this.inner = Accessors.UIntPtrAccessor.CreateFromUIntPtr(this.pointer);
 		}
 	}
 	private sealed class EnumAccessor : Accessors.Accessor {
@@ -256,6 +278,10 @@ public partial class Accessors {
 	private sealed partial class PointerMemoryAccessor : Accessors.MemoryAccessor {
 		private Type ElementType;
 		private IntPtr address;
+		public PointerMemoryAccessor(IntPtr address, Type elementType) {
+			this.address = address;
+			this.ElementType = elementType;
+		}
 		public override long ToInt642() {
 			return Marshal.ReadInt64(this.address);
 		}
@@ -427,6 +453,12 @@ public partial class Accessors {
 		private int offset;
 		private int length;
 		private byte flags;
+		public HandlerInfo(byte flags, int offset, int length)
+		{
+			this.flags = flags;
+			this.offset = offset;
+			this.length = length;
+		}
 		public int GetLength()
 		{
 			return this.length;
@@ -445,6 +477,12 @@ public partial class Accessors {
 		private List<Accessors.HandlerInfo> steps;
 		private int ordinal;
 		private int level;
+		public ModuleScope(int ordinal, int level)
+		{
+			this.ordinal = ordinal;
+			this.level = level;
+			this.steps = new List<Accessors.HandlerInfo>();
+		}
 		public List<Accessors.HandlerInfo> GetSteps()
 		{
 			return this.steps;
@@ -511,6 +549,11 @@ public partial class Accessors {
 	private sealed partial class MethodContext : Accessors.CollectionAdapter {
 		private Stack<int> matches;
 		private List<Accessors.ModuleScope> entries;
+		public MethodContext(List<Accessors.ModuleScope> entries)
+		{
+			this.entries = entries;
+			this.matches = new Stack<int>();
+		}
 		public int GetStackDepth()
 		{
 			return this.matches.Count;

@@ -313,6 +313,16 @@ public partial class Accessors
 			return (ushort)this.uintValue;
 		}
 
+		public override long ToInt642()
+		{
+			return (long)this.uintValue;
+		}
+
+		public UIntValue(uint value)
+		{
+			this.uintValue = value;
+		}
+
 		private uint uintValue;
 	}
 
@@ -384,6 +394,16 @@ public partial class Accessors
 		public override Accessor Normalize()
 		{
 			return new LongValue(this.ToInt642());
+		}
+
+		public override double ToDouble()
+		{
+			return (double)this.ulongValue;
+		}
+
+		public ULongValue(ulong value)
+		{
+			this.ulongValue = value;
 		}
 
 		private ulong ulongValue;
@@ -663,10 +683,283 @@ public partial class Accessors
 			this.inner = FromObject(value);
 		}
 
+		public CallFactory(object boxedPointer, Type pointerType)
+		{
+			this.valueType = pointerType;
+			this.boxed = boxedPointer;
+			this.inner = FromObject(boxedPointer);
+		}
+
 		private Type valueType;
 
 		private StackValue inner;
 
 		private object boxed;
+	}
+
+	/// <summary>
+	/// Base of every value on the stack. What a class does not override reads the value the
+	/// way IL reads an int32 or int64 on the stack.
+	/// </summary>
+	private abstract class StackValue
+	{
+		public abstract object GetValue();
+
+		public abstract void SetValue(object value);
+
+		public abstract StackValue Clone();
+
+		public abstract Accessor Normalize();
+
+		public virtual Type GetValueType()
+		{
+			object value = this.GetValue();
+			if (value == null)
+			{
+				return typeof(object);
+			}
+			return value.GetType();
+		}
+
+		public virtual TypeCode GetTypeCode()
+		{
+			return Type.GetTypeCode(this.GetValueType());
+		}
+
+		/// <summary>
+		/// A value that holds no number, such as a NullConstant, cannot be read as one.
+		/// </summary>
+		public virtual int ToInt322()
+		{
+			throw new InvalidCastException();
+		}
+
+		public virtual bool ToBoolean()
+		{
+			return this.ToInt642() != 0L;
+		}
+
+		public virtual char ToChar()
+		{
+			return (char)this.ToInt322();
+		}
+
+		public virtual sbyte ToSByte()
+		{
+			return (sbyte)this.ToInt322();
+		}
+
+		public virtual byte ToByte()
+		{
+			return (byte)this.ToInt322();
+		}
+
+		public virtual short ToInt16()
+		{
+			return (short)this.ToInt322();
+		}
+
+		public virtual ushort ToUInt16()
+		{
+			return (ushort)this.ToInt322();
+		}
+
+		public virtual uint ToUInt32()
+		{
+			return (uint)this.ToInt322();
+		}
+
+		public virtual long ToInt642()
+		{
+			return (long)this.ToInt322();
+		}
+
+		public virtual ulong ToUInt64()
+		{
+			return (ulong)this.ToUInt32();
+		}
+
+		public virtual float ToSingle()
+		{
+			return (float)this.ToDouble();
+		}
+
+		public virtual double ToDouble()
+		{
+			return (double)this.ToInt642();
+		}
+
+		public virtual IntPtr ToNativeInt()
+		{
+			return new IntPtr(this.ToInt642());
+		}
+
+		public virtual UIntPtr ToUIntPtr()
+		{
+			return new UIntPtr(this.ToUInt64());
+		}
+
+		public virtual unsafe void* ToPointer2()
+		{
+			return this.ToNativeInt().ToPointer();
+		}
+
+		public virtual StackValue ToUnsignedValue()
+		{
+			return this;
+		}
+
+		/// <summary>
+		/// Boxes the value as the given type; the flag asks for the unsigned reading first.
+		/// </summary>
+		public virtual object ConvertTo(Type type, bool flag)
+		{
+			StackValue value = flag ? this.ToUnsignedValue() : this;
+			if (type.IsEnum)
+			{
+				return Enum.ToObject(type, value.ToInt642());
+			}
+			if (type == typeof(IntPtr))
+			{
+				return value.ToNativeInt();
+			}
+			if (type == typeof(UIntPtr))
+			{
+				return value.ToUIntPtr();
+			}
+			switch (Type.GetTypeCode(type))
+			{
+			case TypeCode.Boolean:
+				return value.ToBoolean();
+			case TypeCode.Char:
+				return value.ToChar();
+			case TypeCode.SByte:
+				return value.ToSByte();
+			case TypeCode.Byte:
+				return value.ToByte();
+			case TypeCode.Int16:
+				return value.ToInt16();
+			case TypeCode.UInt16:
+				return value.ToUInt16();
+			case TypeCode.Int32:
+				return value.ToInt322();
+			case TypeCode.UInt32:
+				return value.ToUInt32();
+			case TypeCode.Int64:
+				return value.ToInt642();
+			case TypeCode.UInt64:
+				return value.ToUInt64();
+			case TypeCode.Single:
+				return value.ToSingle();
+			case TypeCode.Double:
+				return value.ToDouble();
+			}
+			return value.GetValue();
+		}
+	}
+
+	/// <summary>
+	/// A value that is already a stack type, so Normalize returns it as it is.
+	/// </summary>
+	private abstract class Accessor : StackValue
+	{
+		public override Accessor Normalize()
+		{
+			return this;
+		}
+	}
+
+	/// <summary>
+	/// A storage location.
+	/// </summary>
+	private abstract class MemoryAccessor : Accessor
+	{
+	}
+
+	private abstract class CollectionAdapter
+	{
+		public abstract int GetCount();
+
+		public abstract void SetIndex(int index);
+	}
+
+	private sealed class Int32Value : Accessor
+	{
+		public override int ToInt322()
+		{
+			return this.intValue;
+		}
+
+		public override StackValue ToUnsignedValue()
+		{
+			return new UIntValue((uint)this.intValue);
+		}
+
+		public override StackValue Clone()
+		{
+			return new Int32Value(this.intValue);
+		}
+
+		public override void SetValue(object value)
+		{
+			this.intValue = Convert.ToInt32(value);
+		}
+
+		public override object GetValue()
+		{
+			return this.intValue;
+		}
+
+		public Int32Value(int value)
+		{
+			this.intValue = value;
+		}
+
+		private int intValue;
+	}
+
+	private sealed class LongValue : Accessor
+	{
+		public override int ToInt322()
+		{
+			return (int)this.longValue;
+		}
+
+		public override long ToInt642()
+		{
+			return this.longValue;
+		}
+
+		public override ulong ToUInt64()
+		{
+			return (ulong)this.longValue;
+		}
+
+		public override StackValue ToUnsignedValue()
+		{
+			return new ULongValue((ulong)this.longValue);
+		}
+
+		public override StackValue Clone()
+		{
+			return new LongValue(this.longValue);
+		}
+
+		public override void SetValue(object value)
+		{
+			this.longValue = Convert.ToInt64(value);
+		}
+
+		public override object GetValue()
+		{
+			return this.longValue;
+		}
+
+		public LongValue(long value)
+		{
+			this.longValue = value;
+		}
+
+		private long longValue;
 	}
 }
