@@ -686,8 +686,7 @@ public partial class Accessors
 		public CallFactory(object boxedPointer, Type pointerType)
 		{
 			this.valueType = pointerType;
-			this.boxed = boxedPointer;
-			this.inner = FromObject(boxedPointer);
+			this.SetValue(boxedPointer);
 		}
 
 		private Type valueType;
