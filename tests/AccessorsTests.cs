@@ -164,6 +164,8 @@ public partial class Accessors
 			Assert.Equal(60L, difference.ToInt642());
 			Assert.Equal(-3L, CallFactory.Difference(new Int32Value(2), IntPointer(5), false, true).ToInt642());
 			Assert.Throws<OverflowException>(() => CallFactory.Difference(IntPointer(2), new Int32Value(5), true, true));
+			Assert.False(CallFactory.Difference(IntPointer(100), IntPointer(100), false, false).ToBoolean());
+			Assert.True(difference.ToBoolean());
 
 			Assert.Equal(1, CallFactory.CompareOrder(IntPointer(100), new Int32Value(40), false).GetValue());
 			Assert.Equal(8, CallFactory.CompareOrder(new Int32Value(40), IntPointer(100), false).GetValue());

@@ -590,11 +590,11 @@ public partial class Accessors
 		}
 
 		/// <summary>
-		/// Tests the boxed object, not the address, so a boxed zero pointer still counts as true.
+		/// Tests the address, so a zero pointer counts as false.
 		/// </summary>
 		public override bool ToBoolean()
 		{
-			return this.boxed != null;
+			return this.inner.ToBoolean();
 		}
 
 		public override int ToInt322()
@@ -678,7 +678,7 @@ public partial class Accessors
 		public override void SetValue(object value)
 		{
 			// The boxed value and inner must be set together. Every numeric conversion reads
-			// inner, while GetValue and ToBoolean read boxed.
+			// inner, while GetValue reads boxed.
 			this.boxed = value;
 			this.inner = FromObject(value);
 		}
