@@ -7,8 +7,8 @@ public partial class Accessors {
 	private sealed partial class IntPtrAccessor : Accessors.Accessor {
 		private Accessors.StackValue inner;
 		private IntPtr pointer;
-		public override int ToInt322() {
-			return this.inner.ToInt322();
+		public override int ToInt32() {
+			return this.inner.ToInt32();
 		}
 		public override Accessors.StackValue Clone() {
 			return new Accessors.IntPtrAccessor(this.pointer);
@@ -28,7 +28,7 @@ public partial class Accessors {
 			this.pointer = (IntPtr)value;
 			this.inner = Accessors.IntPtrAccessor.FromIntPtr(this.pointer);
 		}
-		public override unsafe void* ToPointer2() {
+		public override unsafe void* ToPointer() {
 			return this.pointer.ToPointer();
 		}
 		public override UIntPtr ToUIntPtr() {
@@ -51,8 +51,8 @@ public partial class Accessors {
 			object result = this.pointer;
 			return result;
 		}
-		public override long ToInt642() {
-			return this.inner.ToInt642();
+		public override long ToInt64() {
+			return this.inner.ToInt64();
 		}
 		public override ulong ToUInt64() {
 			return this.inner.ToUInt64();
@@ -76,8 +76,8 @@ public partial class Accessors {
 		public override ulong ToUInt64() {
 			return this.inner.ToUInt64();
 		}
-		public override int ToInt322() {
-			return this.inner.ToInt322();
+		public override int ToInt32() {
+			return this.inner.ToInt32();
 		}
 		public override void SetValue(object value) {
 			// The value must be a boxed UIntPtr. Inner is rebuilt so that the numeric conversions
@@ -133,10 +133,10 @@ public partial class Accessors {
 		public override TypeCode GetTypeCode() {
 			return this.inner.GetTypeCode();
 		}
-		public override long ToInt642() {
-			return this.inner.ToInt642();
+		public override long ToInt64() {
+			return this.inner.ToInt64();
 		}
-		public override unsafe void* ToPointer2() {
+		public override unsafe void* ToPointer() {
 			return this.pointer.ToPointer();
 		}
 		public UIntPtrAccessor(UIntPtr value) {
@@ -154,8 +154,8 @@ public partial class Accessors {
 			object result = this.enumValue;
 			return result;
 		}
-		public override int ToInt322() {
-			return this.inner.ToInt322();
+		public override int ToInt32() {
+			return this.inner.ToInt32();
 		}
 		/// <summary>
 		/// Every enum is widened to one of two stack types. Signed types up to 32 bits and unsigned
@@ -194,8 +194,8 @@ public partial class Accessors {
 			}
 			throw new InvalidOperationException();
 		}
-		public override long ToInt642() {
-			return this.inner.ToInt642();
+		public override long ToInt64() {
+			return this.inner.ToInt64();
 		}
 		public override UIntPtr ToUIntPtr() {
 			ulong value;
@@ -242,9 +242,9 @@ public partial class Accessors {
 			long value;
 			// A 32-bit process sign-extends the int value into the IntPtr.
 			if (IntPtr.Size != 4) {
-				value = this.ToInt642();
+				value = this.ToInt64();
 			} else {
-				int num = this.ToInt322();
+				int num = this.ToInt32();
 				value = num;
 			}
 			return new IntPtr(value);
@@ -282,7 +282,7 @@ public partial class Accessors {
 			this.address = address;
 			this.ElementType = elementType;
 		}
-		public override long ToInt642() {
+		public override long ToInt64() {
 			return Marshal.ReadInt64(this.address);
 		}
 		public override IntPtr ToNativeInt() {
@@ -327,7 +327,7 @@ public partial class Accessors {
 			// above depend on the caller's chosen width.
 			return typeof(Pointer);
 		}
-		public override int ToInt322() {
+		public override int ToInt32() {
 			return Marshal.ReadInt32(this.address);
 		}
 		public override float ToSingle() {

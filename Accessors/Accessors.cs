@@ -9,7 +9,7 @@ public partial class Accessors
 		/// The interpreter sees true as 1 and false as 0, and Normalize widens this to an
 		/// Int32Value.
 		/// </summary>
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			if (this.flag)
 			{
@@ -20,7 +20,7 @@ public partial class Accessors
 
 		public override Accessor Normalize()
 		{
-			return new Int32Value(this.ToInt322());
+			return new Int32Value(this.ToInt32());
 		}
 
 		/// <summary>
@@ -69,7 +69,7 @@ public partial class Accessors
 			return typeof(char);
 		}
 
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return (int)this.character;
 		}
@@ -86,7 +86,7 @@ public partial class Accessors
 
 		public override Accessor Normalize()
 		{
-			return new Int32Value(this.ToInt322());
+			return new Int32Value(this.ToInt32());
 		}
 
 		public override uint ToUInt32()
@@ -130,7 +130,7 @@ public partial class Accessors
 
 		public override Accessor Normalize()
 		{
-			return new Int32Value(this.ToInt322());
+			return new Int32Value(this.ToInt32());
 		}
 
 		public override uint ToUInt32()
@@ -166,7 +166,7 @@ public partial class Accessors
 			return this.byteValue;
 		}
 
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return (int)this.byteValue;
 		}
@@ -220,7 +220,7 @@ public partial class Accessors
 			return new SByteValue(this.sbyteValue);
 		}
 
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return (int)this.sbyteValue;
 		}
@@ -242,7 +242,7 @@ public partial class Accessors
 
 		public override Accessor Normalize()
 		{
-			return new Int32Value(this.ToInt322());
+			return new Int32Value(this.ToInt32());
 		}
 
 		public override short ToInt16()
@@ -262,7 +262,7 @@ public partial class Accessors
 	{
 		public override Accessor Normalize()
 		{
-			return new Int32Value(this.ToInt322());
+			return new Int32Value(this.ToInt32());
 		}
 
 		public override void SetValue(object value)
@@ -293,7 +293,7 @@ public partial class Accessors
 		/// <summary>
 		/// Reinterprets the bits, so 4294967295 becomes -1.
 		/// </summary>
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return (int)this.uintValue;
 		}
@@ -313,7 +313,7 @@ public partial class Accessors
 			return (ushort)this.uintValue;
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
 			return (long)this.uintValue;
 		}
@@ -333,7 +333,7 @@ public partial class Accessors
 			return this.ulongValue;
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
 			return (long)this.ulongValue;
 		}
@@ -383,7 +383,7 @@ public partial class Accessors
 			return (short)this.ulongValue;
 		}
 
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return (int)this.ulongValue;
 		}
@@ -393,7 +393,7 @@ public partial class Accessors
 		/// </summary>
 		public override Accessor Normalize()
 		{
-			return new LongValue(this.ToInt642());
+			return new LongValue(this.ToInt64());
 		}
 
 		public override double ToDouble()
@@ -486,9 +486,9 @@ public partial class Accessors
 			return this.inner.ToUIntPtr();
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
-			return this.inner.ToInt642();
+			return this.inner.ToInt64();
 		}
 
 		/// <summary>
@@ -558,8 +558,8 @@ public partial class Accessors
 				}
 				else
 				{
-					int leftValue = left.ToInt322();
-					int rightValue = right.ToInt322();
+					int leftValue = left.ToInt32();
+					int rightValue = right.ToInt32();
 					difference = checkOverflow ? checked(leftValue - rightValue) : leftValue - rightValue;
 				}
 				result = new IntPtr(difference);
@@ -577,8 +577,8 @@ public partial class Accessors
 				}
 				else
 				{
-					long leftValue = left.ToInt642();
-					long rightValue = right.ToInt642();
+					long leftValue = left.ToInt64();
+					long rightValue = right.ToInt64();
 					difference = checkOverflow ? checked(leftValue - rightValue) : leftValue - rightValue;
 				}
 				result = new IntPtr(difference);
@@ -597,9 +597,9 @@ public partial class Accessors
 			return this.inner.ToBoolean();
 		}
 
-		public override int ToInt322()
+		public override int ToInt32()
 		{
-			return this.inner.ToInt322();
+			return this.inner.ToInt32();
 		}
 
 		/// <summary>
@@ -635,8 +635,8 @@ public partial class Accessors
 				}
 				else
 				{
-					int leftValue = left.ToInt322();
-					int rightValue = right.ToInt322();
+					int leftValue = left.ToInt32();
+					int rightValue = right.ToInt32();
 					result = leftValue == rightValue ? 64 : (leftValue <= rightValue ? 8 : 1);
 				}
 			}
@@ -648,8 +648,8 @@ public partial class Accessors
 			}
 			else
 			{
-				long leftValue = left.ToInt642();
-				long rightValue = right.ToInt642();
+				long leftValue = left.ToInt64();
+				long rightValue = right.ToInt64();
 				result = leftValue == rightValue ? 64 : (leftValue <= rightValue ? 8 : 1);
 			}
 			return new Int32Value(result);
@@ -728,49 +728,49 @@ public partial class Accessors
 		/// <summary>
 		/// A value that holds no number, such as a NullConstant, cannot be read as one.
 		/// </summary>
-		public virtual int ToInt322()
+		public virtual int ToInt32()
 		{
 			throw new InvalidCastException();
 		}
 
 		public virtual bool ToBoolean()
 		{
-			return this.ToInt642() != 0L;
+			return this.ToInt64() != 0L;
 		}
 
 		public virtual char ToChar()
 		{
-			return (char)this.ToInt322();
+			return (char)this.ToInt32();
 		}
 
 		public virtual sbyte ToSByte()
 		{
-			return (sbyte)this.ToInt322();
+			return (sbyte)this.ToInt32();
 		}
 
 		public virtual byte ToByte()
 		{
-			return (byte)this.ToInt322();
+			return (byte)this.ToInt32();
 		}
 
 		public virtual short ToInt16()
 		{
-			return (short)this.ToInt322();
+			return (short)this.ToInt32();
 		}
 
 		public virtual ushort ToUInt16()
 		{
-			return (ushort)this.ToInt322();
+			return (ushort)this.ToInt32();
 		}
 
 		public virtual uint ToUInt32()
 		{
-			return (uint)this.ToInt322();
+			return (uint)this.ToInt32();
 		}
 
-		public virtual long ToInt642()
+		public virtual long ToInt64()
 		{
-			return (long)this.ToInt322();
+			return (long)this.ToInt32();
 		}
 
 		public virtual ulong ToUInt64()
@@ -785,12 +785,12 @@ public partial class Accessors
 
 		public virtual double ToDouble()
 		{
-			return (double)this.ToInt642();
+			return (double)this.ToInt64();
 		}
 
 		public virtual IntPtr ToNativeInt()
 		{
-			return new IntPtr(this.ToInt642());
+			return new IntPtr(this.ToInt64());
 		}
 
 		public virtual UIntPtr ToUIntPtr()
@@ -798,7 +798,7 @@ public partial class Accessors
 			return new UIntPtr(this.ToUInt64());
 		}
 
-		public virtual unsafe void* ToPointer2()
+		public virtual unsafe void* ToPointer()
 		{
 			return this.ToNativeInt().ToPointer();
 		}
@@ -816,7 +816,7 @@ public partial class Accessors
 			StackValue value = flag ? this.ToUnsignedValue() : this;
 			if (type.IsEnum)
 			{
-				return Enum.ToObject(type, value.ToInt642());
+				return Enum.ToObject(type, value.ToInt64());
 			}
 			if (type == typeof(IntPtr))
 			{
@@ -841,11 +841,11 @@ public partial class Accessors
 			case TypeCode.UInt16:
 				return value.ToUInt16();
 			case TypeCode.Int32:
-				return value.ToInt322();
+				return value.ToInt32();
 			case TypeCode.UInt32:
 				return value.ToUInt32();
 			case TypeCode.Int64:
-				return value.ToInt642();
+				return value.ToInt64();
 			case TypeCode.UInt64:
 				return value.ToUInt64();
 			case TypeCode.Single:
@@ -884,7 +884,7 @@ public partial class Accessors
 
 	private sealed class Int32Value : Accessor
 	{
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return this.intValue;
 		}
@@ -919,12 +919,12 @@ public partial class Accessors
 
 	private sealed class LongValue : Accessor
 	{
-		public override int ToInt322()
+		public override int ToInt32()
 		{
 			return (int)this.longValue;
 		}
 
-		public override long ToInt642()
+		public override long ToInt64()
 		{
 			return this.longValue;
 		}

@@ -14,15 +14,15 @@ public partial class Accessors
 		{
 			Assert.Equal(-56, new ByteValue(200).ToSByte());
 			Assert.Equal(4294967295u, new SByteValue(-1).ToUInt32());
-			Assert.Equal(-1, new UIntValue(uint.MaxValue).ToInt322());
-			Assert.Equal(4294967295L, new UIntValue(uint.MaxValue).ToInt642());
-			Assert.Equal(-1L, new ULongValue(ulong.MaxValue).ToInt642());
+			Assert.Equal(-1, new UIntValue(uint.MaxValue).ToInt32());
+			Assert.Equal(4294967295L, new UIntValue(uint.MaxValue).ToInt64());
+			Assert.Equal(-1L, new ULongValue(ulong.MaxValue).ToInt64());
 			Assert.Equal(18446744073709551615d, new ULongValue(ulong.MaxValue).ToDouble());
 			Assert.Equal((byte)0x41, new CharValue('\u0141').ToByte());
 
 			Accessor normalized = new BoolValue(true).Normalize();
 			Assert.IsType<Int32Value>(normalized);
-			Assert.Equal(1, normalized.ToInt322());
+			Assert.Equal(1, normalized.ToInt32());
 			normalized = new ULongValue(ulong.MaxValue).Normalize();
 			Assert.IsType<LongValue>(normalized);
 			Assert.Equal(-1L, normalized.GetValue());
@@ -52,7 +52,7 @@ public partial class Accessors
 			Assert.Equal(new UIntPtr(uint.MaxValue), minusOne.ConvertTo(typeof(UIntPtr), false));
 			Assert.Equal(-1, minusOne.ConvertTo(typeof(object), false));
 			Assert.Equal(18446744073709551615d, new LongValue(-1).ConvertTo(typeof(double), true));
-			Assert.Throws<InvalidCastException>(() => new NullConstant("x").ToInt322());
+			Assert.Throws<InvalidCastException>(() => new NullConstant("x").ToInt32());
 		}
 
 		public enum ByteEnum : byte { High = 200 }
@@ -67,15 +67,15 @@ public partial class Accessors
 			EnumAccessor byteEnum = new EnumAccessor(ByteEnum.High);
 			Assert.Equal(ByteEnum.High, byteEnum.GetValue());
 			Assert.Equal(typeof(ByteEnum), byteEnum.GetValueType());
-			Assert.Equal(200L, byteEnum.ToInt642());
+			Assert.Equal(200L, byteEnum.ToInt64());
 			Assert.Equal(TypeCode.Int32, byteEnum.GetTypeCode());
 
 			EnumAccessor uintEnum = new EnumAccessor(UIntEnum.Max);
-			Assert.Equal(-1L, uintEnum.ToInt642());
+			Assert.Equal(-1L, uintEnum.ToInt64());
 			Assert.Equal(uint.MaxValue, uintEnum.ToUInt32());
 
 			EnumAccessor ulongEnum = new EnumAccessor(ULongEnum.Max);
-			Assert.Equal(-1L, ulongEnum.ToInt642());
+			Assert.Equal(-1L, ulongEnum.ToInt64());
 			Assert.Equal(ulong.MaxValue, ulongEnum.ToUInt64());
 			Assert.Equal(TypeCode.Int64, ulongEnum.GetTypeCode());
 
@@ -87,18 +87,18 @@ public partial class Accessors
 		public void NativeIntsReadAPointerAbove32BitsWhole()
 		{
 			IntPtrAccessor signed = new IntPtrAccessor(new IntPtr(0x123456789L));
-			Assert.Equal(0x123456789L, signed.ToInt642());
+			Assert.Equal(0x123456789L, signed.ToInt64());
 			Assert.Equal(0x123456789UL, signed.ToUInt64());
-			Assert.Equal(0x23456789, signed.ToInt322());
+			Assert.Equal(0x23456789, signed.ToInt32());
 			signed.SetValue(new IntPtr(-2));
 			Assert.Equal(new IntPtr(-2), signed.GetValue());
-			Assert.Equal(-2L, signed.ToInt642());
+			Assert.Equal(-2L, signed.ToInt64());
 
 			UIntPtrAccessor unsigned = new UIntPtrAccessor(new UIntPtr(0x100000002UL));
 			Assert.Equal(0x100000002UL, unsigned.ToUInt64());
-			Assert.Equal(2, unsigned.ToInt322());
+			Assert.Equal(2, unsigned.ToInt32());
 			unsigned.SetValue(new UIntPtr(7));
-			Assert.Equal(7L, unsigned.ToInt642());
+			Assert.Equal(7L, unsigned.ToInt64());
 			Assert.Equal(new UIntPtr(7), unsigned.GetValue());
 		}
 
@@ -120,9 +120,9 @@ public partial class Accessors
 				location.SetValue((byte)2);
 				Assert.Equal((short)-254, clone.ToInt16());
 				location.SetValue((short)5);
-				Assert.Equal(-65531L, clone.ToInt642());
+				Assert.Equal(-65531L, clone.ToInt64());
 				location.SetValue(1.0f);
-				Assert.Equal(1065353216, clone.ToInt322());
+				Assert.Equal(1065353216, clone.ToInt32());
 				Assert.Equal(1.0f, clone.ToSingle());
 				location.SetValue(2.5d);
 				Assert.Equal(2.5d, clone.ToDouble());
@@ -132,7 +132,7 @@ public partial class Accessors
 				PointerMemoryAccessor pair = new PointerMemoryAccessor(memory, typeof(Pair));
 				pair.SetValue(new Pair { First = 3, Second = 4 });
 				Assert.Equal(new Pair { First = 3, Second = 4 }, pair.GetValue());
-				Assert.Equal(3, pair.ToInt322());
+				Assert.Equal(3, pair.ToInt32());
 			}
 			finally
 			{
@@ -161,8 +161,8 @@ public partial class Accessors
 			StackValue difference = CallFactory.Difference(IntPointer(100), new Int32Value(40), false, false);
 			Assert.IsType<CallFactory>(difference);
 			Assert.Equal(typeof(int*), difference.GetValueType());
-			Assert.Equal(60L, difference.ToInt642());
-			Assert.Equal(-3L, CallFactory.Difference(new Int32Value(2), IntPointer(5), false, true).ToInt642());
+			Assert.Equal(60L, difference.ToInt64());
+			Assert.Equal(-3L, CallFactory.Difference(new Int32Value(2), IntPointer(5), false, true).ToInt64());
 			Assert.Throws<OverflowException>(() => CallFactory.Difference(IntPointer(2), new Int32Value(5), true, true));
 			Assert.False(CallFactory.Difference(IntPointer(100), IntPointer(100), false, false).ToBoolean());
 			Assert.True(difference.ToBoolean());
