@@ -472,28 +472,28 @@ public partial class Accessors {
 			return this.offset;
 		}
 	}
-	private sealed class ModuleScope
+	private sealed class HandlerScope
 	{
-		private List<Accessors.HandlerInfo> steps;
+		private List<Accessors.HandlerInfo> handlers;
 		private int ordinal;
 		private int level;
-		public ModuleScope(int ordinal, int level)
+		public HandlerScope(int ordinal, int level)
 		{
 			this.ordinal = ordinal;
 			this.level = level;
-			this.steps = new List<Accessors.HandlerInfo>();
+			this.handlers = new List<Accessors.HandlerInfo>();
 		}
-		public List<Accessors.HandlerInfo> GetSteps()
+		public List<Accessors.HandlerInfo> GetHandlers()
 		{
-			return this.steps;
+			return this.handlers;
 		}
 		public int GetOrdinal()
 		{
 			return this.ordinal;
 		}
-		public void AddStep(byte flags, int offset, int length)
+		public void AddHandler(byte flags, int offset, int length)
 		{
-			this.steps.Add(new Accessors.HandlerInfo(flags, offset, length));
+			this.handlers.Add(new Accessors.HandlerInfo(flags, offset, length));
 		}
 		public int GetLevel()
 		{
@@ -503,7 +503,7 @@ public partial class Accessors {
 		/// Scopes sort by level ascending. Within the same level they sort by ordinal descending,
 		/// because the comparison is reversed. A null argument sorts before this scope.
 		/// </summary>
-		public int CompareTo(Accessors.ModuleScope other)
+		public int CompareTo(Accessors.HandlerScope other)
 		{
 			int result;
 			if (other == null)
@@ -523,12 +523,12 @@ public partial class Accessors {
 			return result;
 		}
 	}
-	private sealed class FieldAccessor2 : Accessors.MemoryAccessor {
+	private sealed class FieldAccessor : Accessors.MemoryAccessor {
 		private object target;
 		private FieldInfo field;
 		public override Accessors.StackValue Clone()
 		{
-			return new Accessors.FieldAccessor2(this.field, this.target);
+			return new Accessors.FieldAccessor(this.field, this.target);
 		}
 		public override object GetValue()
 		{
@@ -540,7 +540,7 @@ public partial class Accessors {
 		{
 			((Accessors.CollectionAdapter)this.field.GetValue(this.target)).SetIndex((int)value);
 		}
-		public FieldAccessor2(FieldInfo field, object target)
+		public FieldAccessor(FieldInfo field, object target)
 		{
 			this.field = field;
 			this.target = target;
@@ -548,8 +548,8 @@ public partial class Accessors {
 	}
 	private sealed partial class MethodContext : Accessors.CollectionAdapter {
 		private Stack<int> matches;
-		private List<Accessors.ModuleScope> entries;
-		public MethodContext(List<Accessors.ModuleScope> entries)
+		private List<Accessors.HandlerScope> entries;
+		public MethodContext(List<Accessors.HandlerScope> entries)
 		{
 			this.entries = entries;
 			this.matches = new Stack<int>();
@@ -579,11 +579,11 @@ public partial class Accessors {
 		/// Pop and Peek throw when no matches are pushed, so check GetStackDepth before calling
 		/// them.
 		/// </summary>
-		public Accessors.ModuleScope PopNode()
+		public Accessors.HandlerScope PopNode()
 		{
 			return this.entries[this.matches.Pop()];
 		}
-		public Accessors.ModuleScope PeekNode()
+		public Accessors.HandlerScope PeekNode()
 		{
 			return this.entries[this.matches.Peek()];
 		}

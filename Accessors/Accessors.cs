@@ -409,7 +409,7 @@ public partial class Accessors
 		private ulong ulongValue;
 	}
 
-	private sealed class NullConstant : Accessor
+	private sealed class ObjectValue : Accessor
 	{
 		/// <summary>
 		/// True exactly when a non-null object is held.
@@ -453,7 +453,7 @@ public partial class Accessors
 		/// </summary>
 		public override StackValue Clone()
 		{
-			return new NullConstant(this.objectValue);
+			return new ObjectValue(this.objectValue);
 		}
 
 		public override void SetValue(object value)
@@ -466,7 +466,7 @@ public partial class Accessors
 			return this.objectValue;
 		}
 
-		public NullConstant(object value)
+		public ObjectValue(object value)
 		{
 			this.objectValue = value;
 		}
@@ -474,7 +474,7 @@ public partial class Accessors
 		private object objectValue;
 	}
 
-	private sealed partial class CallFactory : Accessor
+	private sealed partial class PointerValue : Accessor
 	{
 		public override double ToDouble()
 		{
@@ -541,9 +541,9 @@ public partial class Accessors
 		/// </summary>
 		public unsafe static StackValue Difference(StackValue left, StackValue right, bool checkOverflow, bool isUnsigned)
 		{
-			// At least one operand must be a CallFactory, otherwise the cast of right throws
+			// At least one operand must be a PointerValue, otherwise the cast of right throws
 			// InvalidCastException.
-			CallFactory pointerValue = left is CallFactory ? (CallFactory)left : (CallFactory)right;
+			PointerValue pointerValue = left is PointerValue ? (PointerValue)left : (PointerValue)right;
 			IntPtr result;
 			if (pointerValue.GetTypeCode() == TypeCode.UInt32)
 			{
@@ -586,7 +586,7 @@ public partial class Accessors
 			// Reboxes the difference with the original pointer type so the result keeps that type
 			// for later arithmetic.
 			object boxedPointer = Pointer.Box(result.ToPointer(), pointerValue.GetValueType());
-			return new CallFactory(boxedPointer, pointerValue.GetValueType());
+			return new PointerValue(boxedPointer, pointerValue.GetValueType());
 		}
 
 		/// <summary>
@@ -621,7 +621,7 @@ public partial class Accessors
 		/// </summary>
 		public static StackValue CompareOrder(StackValue left, StackValue right, bool isUnsigned)
 		{
-			CallFactory pointerValue = left is CallFactory ? (CallFactory)left : (CallFactory)right;
+			PointerValue pointerValue = left is PointerValue ? (PointerValue)left : (PointerValue)right;
 			int result;
 			if (pointerValue.GetTypeCode() == TypeCode.UInt32)
 			{
@@ -662,7 +662,7 @@ public partial class Accessors
 
 		public override StackValue Clone()
 		{
-			return new CallFactory(this.boxed, this.valueType);
+			return new PointerValue(this.boxed, this.valueType);
 		}
 
 		public override float ToSingle()
@@ -683,7 +683,7 @@ public partial class Accessors
 			this.inner = FromObject(value);
 		}
 
-		public CallFactory(object boxedPointer, Type pointerType)
+		public PointerValue(object boxedPointer, Type pointerType)
 		{
 			this.valueType = pointerType;
 			this.SetValue(boxedPointer);
@@ -726,7 +726,7 @@ public partial class Accessors
 		}
 
 		/// <summary>
-		/// A value that holds no number, such as a NullConstant, cannot be read as one.
+		/// A value that holds no number, such as an ObjectValue, cannot be read as one.
 		/// </summary>
 		public virtual int ToInt32()
 		{

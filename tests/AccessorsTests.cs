@@ -52,7 +52,7 @@ public partial class Accessors
 			Assert.Equal(new UIntPtr(uint.MaxValue), minusOne.ConvertTo(typeof(UIntPtr), false));
 			Assert.Equal(-1, minusOne.ConvertTo(typeof(object), false));
 			Assert.Equal(18446744073709551615d, new LongValue(-1).ConvertTo(typeof(double), true));
-			Assert.Throws<InvalidCastException>(() => new NullConstant("x").ToInt32());
+			Assert.Throws<InvalidCastException>(() => new ObjectValue("x").ToInt32());
 		}
 
 		public enum ByteEnum : byte { High = 200 }
@@ -141,37 +141,37 @@ public partial class Accessors
 		}
 
 		[Fact]
-		public void NullConstantComparesByReference()
+		public void ObjectValueComparesByReference()
 		{
 			object shared = new object();
-			Assert.Equal(64, NullConstant.CompareValues(new NullConstant(shared), new NullConstant(shared)).GetValue());
-			Assert.Equal(64, NullConstant.CompareValues(new NullConstant(null), new NullConstant(null)).GetValue());
-			Assert.Equal(8, NullConstant.CompareValues(new NullConstant(1), new NullConstant(1)).GetValue());
-			Assert.Equal(1, NullConstant.CompareValues(new NullConstant(1), new NullConstant(null)).GetValue());
+			Assert.Equal(64, ObjectValue.CompareValues(new ObjectValue(shared), new ObjectValue(shared)).GetValue());
+			Assert.Equal(64, ObjectValue.CompareValues(new ObjectValue(null), new ObjectValue(null)).GetValue());
+			Assert.Equal(8, ObjectValue.CompareValues(new ObjectValue(1), new ObjectValue(1)).GetValue());
+			Assert.Equal(1, ObjectValue.CompareValues(new ObjectValue(1), new ObjectValue(null)).GetValue());
 		}
 
-		private static unsafe CallFactory IntPointer(long address)
+		private static unsafe PointerValue IntPointer(long address)
 		{
-			return new CallFactory(Pointer.Box((void*)address, typeof(int*)), typeof(int*));
+			return new PointerValue(Pointer.Box((void*)address, typeof(int*)), typeof(int*));
 		}
 
 		[Fact]
 		public void PointerDifferenceAndOrder()
 		{
-			StackValue difference = CallFactory.Difference(IntPointer(100), new Int32Value(40), false, false);
-			Assert.IsType<CallFactory>(difference);
+			StackValue difference = PointerValue.Difference(IntPointer(100), new Int32Value(40), false, false);
+			Assert.IsType<PointerValue>(difference);
 			Assert.Equal(typeof(int*), difference.GetValueType());
 			Assert.Equal(60L, difference.ToInt64());
-			Assert.Equal(-3L, CallFactory.Difference(new Int32Value(2), IntPointer(5), false, true).ToInt64());
-			Assert.Throws<OverflowException>(() => CallFactory.Difference(IntPointer(2), new Int32Value(5), true, true));
-			Assert.False(CallFactory.Difference(IntPointer(100), IntPointer(100), false, false).ToBoolean());
+			Assert.Equal(-3L, PointerValue.Difference(new Int32Value(2), IntPointer(5), false, true).ToInt64());
+			Assert.Throws<OverflowException>(() => PointerValue.Difference(IntPointer(2), new Int32Value(5), true, true));
+			Assert.False(PointerValue.Difference(IntPointer(100), IntPointer(100), false, false).ToBoolean());
 			Assert.True(difference.ToBoolean());
 
-			Assert.Equal(1, CallFactory.CompareOrder(IntPointer(100), new Int32Value(40), false).GetValue());
-			Assert.Equal(8, CallFactory.CompareOrder(new Int32Value(40), IntPointer(100), false).GetValue());
-			Assert.Equal(64, CallFactory.CompareOrder(IntPointer(40), new Int32Value(40), true).GetValue());
-			Assert.Equal(8, CallFactory.CompareOrder(new LongValue(-1), IntPointer(1), false).GetValue());
-			Assert.Equal(1, CallFactory.CompareOrder(new LongValue(-1), IntPointer(1), true).GetValue());
+			Assert.Equal(1, PointerValue.CompareOrder(IntPointer(100), new Int32Value(40), false).GetValue());
+			Assert.Equal(8, PointerValue.CompareOrder(new Int32Value(40), IntPointer(100), false).GetValue());
+			Assert.Equal(64, PointerValue.CompareOrder(IntPointer(40), new Int32Value(40), true).GetValue());
+			Assert.Equal(8, PointerValue.CompareOrder(new LongValue(-1), IntPointer(1), false).GetValue());
+			Assert.Equal(1, PointerValue.CompareOrder(new LongValue(-1), IntPointer(1), true).GetValue());
 		}
 
 		private sealed class ContextHolder
@@ -180,22 +180,22 @@ public partial class Accessors
 		}
 
 		[Fact]
-		public void HandlerScopesOrderStepAndMatch()
+		public void HandlerScopesOrderAddAndMatch()
 		{
-			ModuleScope first = new ModuleScope(1, 0);
-			ModuleScope second = new ModuleScope(2, 0);
-			ModuleScope inner = new ModuleScope(0, 1);
+			HandlerScope first = new HandlerScope(1, 0);
+			HandlerScope second = new HandlerScope(2, 0);
+			HandlerScope inner = new HandlerScope(0, 1);
 			Assert.True(first.CompareTo(inner) < 0);
 			Assert.True(first.CompareTo(second) > 0);
 			Assert.Equal(1, first.CompareTo(null));
 
-			first.AddStep(2, 10, 20);
-			HandlerInfo step = Assert.Single(first.GetSteps());
-			Assert.Equal((byte)2, step.GetFlags());
-			Assert.Equal(10, step.GetOffset());
-			Assert.Equal(20, step.GetLength());
+			first.AddHandler(2, 10, 20);
+			HandlerInfo handler = Assert.Single(first.GetHandlers());
+			Assert.Equal((byte)2, handler.GetFlags());
+			Assert.Equal(10, handler.GetOffset());
+			Assert.Equal(20, handler.GetLength());
 
-			MethodContext context = new MethodContext(new List<ModuleScope> { first, inner, second });
+			MethodContext context = new MethodContext(new List<HandlerScope> { first, inner, second });
 			context.SetIndex(0);
 			context.SetIndex(5);
 			Assert.Equal(2, context.GetStackDepth());
@@ -205,7 +205,7 @@ public partial class Accessors
 			Assert.Throws<InvalidOperationException>(() => context.PopNode());
 
 			ContextHolder holder = new ContextHolder { Context = context };
-			FieldAccessor2 field = new FieldAccessor2(typeof(ContextHolder).GetField("Context"), holder);
+			FieldAccessor field = new FieldAccessor(typeof(ContextHolder).GetField("Context"), holder);
 			field.SetValue(1);
 			Assert.Same(inner, context.PeekNode());
 			Assert.Equal(0, field.GetValue());
