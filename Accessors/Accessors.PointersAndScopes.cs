@@ -289,7 +289,7 @@ public partial class Accessors {
 			long value;
 			// Reads exactly pointer-size bytes: 4 on a 32-bit process, 8 on a 64-bit one.
 			if (IntPtr.Size == 4) {
-				value = (long)Marshal.ReadInt32(this.address);
+				value = Marshal.ReadInt32(this.address);
 			} else {
 				value = Marshal.ReadInt64(this.address);
 			}
@@ -341,7 +341,7 @@ public partial class Accessors {
 			if (IntPtr.Size == 4) {
 				// The cast to uint comes first so the upper 32 bits are zero and not
 				// sign-extended; -1 read here gives 4294967295.
-				value = (long)(uint)Marshal.ReadInt32(this.address);
+				value = (uint)Marshal.ReadInt32(this.address);
 			} else {
 				value = Marshal.ReadInt64(this.address);
 			}

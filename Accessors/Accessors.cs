@@ -71,7 +71,7 @@ public partial class Accessors
 
 		public override int ToInt32()
 		{
-			return (int)this.character;
+			return this.character;
 		}
 
 		public override byte ToByte()
@@ -81,7 +81,7 @@ public partial class Accessors
 
 		public override ushort ToUInt16()
 		{
-			return (ushort)this.character;
+			return this.character;
 		}
 
 		public override Accessor Normalize()
@@ -91,7 +91,7 @@ public partial class Accessors
 
 		public override uint ToUInt32()
 		{
-			return (uint)this.character;
+			return this.character;
 		}
 
 		public override void SetValue(object value)
@@ -135,17 +135,17 @@ public partial class Accessors
 
 		public override uint ToUInt32()
 		{
-			return (uint)this.byteValue;
+			return this.byteValue;
 		}
 
 		public override short ToInt16()
 		{
-			return (short)this.byteValue;
+			return this.byteValue;
 		}
 
 		public override ushort ToUInt16()
 		{
-			return (ushort)this.byteValue;
+			return this.byteValue;
 		}
 
 		public override object GetValue()
@@ -168,7 +168,7 @@ public partial class Accessors
 
 		public override int ToInt32()
 		{
-			return (int)this.byteValue;
+			return this.byteValue;
 		}
 
 		public override StackValue Clone()
@@ -222,7 +222,7 @@ public partial class Accessors
 
 		public override int ToInt32()
 		{
-			return (int)this.sbyteValue;
+			return this.sbyteValue;
 		}
 
 		public override sbyte ToSByte()
@@ -247,7 +247,7 @@ public partial class Accessors
 
 		public override short ToInt16()
 		{
-			return (short)this.sbyteValue;
+			return this.sbyteValue;
 		}
 
 		public SByteValue(sbyte value)
@@ -315,7 +315,7 @@ public partial class Accessors
 
 		public override long ToInt64()
 		{
-			return (long)this.uintValue;
+			return this.uintValue;
 		}
 
 		public UIntValue(uint value)
@@ -398,7 +398,7 @@ public partial class Accessors
 
 		public override double ToDouble()
 		{
-			return (double)this.ulongValue;
+			return this.ulongValue;
 		}
 
 		public ULongValue(ulong value)
@@ -770,12 +770,12 @@ public partial class Accessors
 
 		public virtual long ToInt64()
 		{
-			return (long)this.ToInt32();
+			return this.ToInt32();
 		}
 
 		public virtual ulong ToUInt64()
 		{
-			return (ulong)this.ToUInt32();
+			return this.ToUInt32();
 		}
 
 		public virtual float ToSingle()
@@ -785,7 +785,7 @@ public partial class Accessors
 
 		public virtual double ToDouble()
 		{
-			return (double)this.ToInt64();
+			return this.ToInt64();
 		}
 
 		public virtual IntPtr ToNativeInt()
