@@ -48,8 +48,7 @@ public partial class Accessors {
 			this.inner = Accessors.IntPtrAccessor.FromIntPtr(this.pointer);
 		}
 		public override object GetValue() {
-			object result = this.pointer;
-			return result;
+			return this.pointer;
 		}
 		public override long ToInt64() {
 			return this.inner.ToInt64();
@@ -104,8 +103,7 @@ public partial class Accessors {
 			return this.inner.ConvertTo(type, flag);
 		}
 		public override object GetValue() {
-			object result = this.pointer;
-			return result;
+			return this.pointer;
 		}
 		public override float ToSingle() {
 			return this.inner.ToSingle();
@@ -114,11 +112,9 @@ public partial class Accessors {
 			// On a 32-bit process the uint is reinterpreted as a signed int, so 4294967295 becomes
 			// -1; ToUInt32 on the inner value is expected to give the original bits back.
 			if (IntPtr.Size == 4) {
-				uint value2 = value.ToUInt32();
-				return new Accessors.Int32Value((int)value2);
+				return new Accessors.Int32Value((int)value.ToUInt32());
 			}
-			ulong value3 = value.ToUInt64();
-			return new Accessors.LongValue((long)value3);
+			return new Accessors.LongValue((long)value.ToUInt64());
 		}
 		public override sbyte ToSByte() {
 			return this.inner.ToSByte();
@@ -151,8 +147,7 @@ public partial class Accessors {
 			return this.inner.ToDouble();
 		}
 		public override object GetValue() {
-			object result = this.enumValue;
-			return result;
+			return this.enumValue;
 		}
 		public override int ToInt32() {
 			return this.inner.ToInt32();
@@ -169,27 +164,23 @@ public partial class Accessors {
 			case TypeCode.Int16:
 			case TypeCode.Int32:
 			{
-				int value = Convert.ToInt32(@enum);
-				return new Accessors.Int32Value(value);
+				return new Accessors.Int32Value(Convert.ToInt32(@enum));
 			}
 			case TypeCode.Byte:
 			case TypeCode.UInt16:
 			case TypeCode.UInt32:
 			{
-				uint value2 = Convert.ToUInt32(@enum);
-				return new Accessors.Int32Value((int)value2);
+				return new Accessors.Int32Value((int)Convert.ToUInt32(@enum));
 			}
 			case TypeCode.Int64:
 			{
-				long value3 = Convert.ToInt64(@enum);
-				return new Accessors.LongValue(value3);
+				return new Accessors.LongValue(Convert.ToInt64(@enum));
 			}
 			case TypeCode.UInt64:
 			{
 				// A ulong above long.MaxValue keeps its bits but reads as negative, so
 				// ulong.MaxValue is stored as -1.
-				ulong value4 = Convert.ToUInt64(@enum);
-				return new Accessors.LongValue((long)value4);
+				return new Accessors.LongValue((long)Convert.ToUInt64(@enum));
 			}
 			}
 			throw new InvalidOperationException();
@@ -204,8 +195,7 @@ public partial class Accessors {
 			if (IntPtr.Size != 4) {
 				value = this.ToUInt64();
 			} else {
-				uint num = this.ToUInt32();
-				value = num;
+				value = this.ToUInt32();
 			}
 			return new UIntPtr(value);
 		}
@@ -244,8 +234,7 @@ public partial class Accessors {
 			if (IntPtr.Size != 4) {
 				value = this.ToInt64();
 			} else {
-				int num = this.ToInt32();
-				value = num;
+				value = this.ToInt32();
 			}
 			return new IntPtr(value);
 		}
@@ -515,8 +504,7 @@ public partial class Accessors {
 				int num = this.level.CompareTo(other.GetLevel());
 				if (num == 0)
 				{
-					int otherOrdinal = other.GetOrdinal();
-					num = otherOrdinal.CompareTo(this.ordinal);
+					num = other.GetOrdinal().CompareTo(this.ordinal);
 				}
 				result = num;
 			}
