@@ -38,35 +38,35 @@ namespace _410_前后五两期相同三个下_lan
 
         public override CreateGroupOrder CreateGroupOrder(GetPlanGroupData param, WinType winType)
         {
-            IlotteryFun Plan = ForLotteryType.Fun(param.LotType);
+            IlotteryFun lotteryFun = ForLotteryType.Fun(param.LotType);
             CreateGroupOrder result = new CreateGroupOrder() { Ok = true, Msg = "获取成功" };
 
-            List<int> NowIn = new List<int>();
+            List<int> positions;
 
             if (type == QHW.前五)
             {
                 // Positions are numbered from one: the first five are 1 to 5 and the last five are
                 // 6 to 10.
-                NowIn = new List<int>() { 1, 2, 3, 4, 5};
+                positions = new List<int>() { 1, 2, 3, 4, 5};
             }
             else
             {
-                NowIn = new List<int>() { 6,7,8,9,10};
+                positions = new List<int>() { 6,7,8,9,10};
             }
 
             // History[0] is taken as the latest draw and History[1] as the one before, so the
             // history must hold at least two draws.
-            List<int> nowNums = ForList.GetLoationNums(param.History[0], NowIn);
-            List<int> h2Nums = ForList.GetLoationNums(param.History[1], NowIn);
+            List<int> latestNums = ForList.GetLoationNums(param.History[0], positions);
+            List<int> previousNums = ForList.GetLoationNums(param.History[1], positions);
 
             // Each number of the latest draw that also appears in the previous draw is kept, so a
             // repeated number in the latest draw is counted once per repeat.
-            List<int> havaNums = nowNums.Where(a => h2Nums.Contains(a)).ToList();
+            List<int> sharedNums = latestNums.Where(a => previousNums.Contains(a)).ToList();
             // Orders are created only when the count is exactly three; two or four shared numbers
             // return the success result with no orders.
-            if(havaNums.Count == 3)
+            if(sharedNums.Count == 3)
             {
-                result.Orders.AddRange(ForOrder.CreateOrder(Plan.DiscernBalls(NowIn.JoinList(",", -1, '0'), havaNums.JoinList(",", -1, '0'))));
+                result.Orders.AddRange(ForOrder.CreateOrder(lotteryFun.DiscernBalls(positions.JoinList(",", -1, '0'), sharedNums.JoinList(",", -1, '0'))));
             }
 
             return result;
